@@ -152,6 +152,12 @@ public sealed class BatteryOption : Observable
 
 // ----- Lowest-cost request/result -------------------------------------------
 
+/// <summary>A selected panel size with its parsed voltage and unit price.</summary>
+public sealed record CostPanel(int CapacityWatts, double Voltage, double Price);
+
+/// <summary>A selected battery size with its parsed voltage, depth of discharge and unit price.</summary>
+public sealed record CostBattery(int CapacityAh, double Voltage, double DOD, double Price);
+
 public sealed class LowestCostRequest
 {
     public double InstallationCostPerPanel { get; init; }

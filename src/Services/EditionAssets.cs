@@ -31,7 +31,7 @@ public static class EditionAssets
         // OnLoad decodes fully during EndInit, and Freeze lets the image be used from other
         // threads.
         image.CacheOption = BitmapCacheOption.OnLoad;
-        image.UriSource = new Uri(Edition.UiLogoPath, UriKind.Absolute);
+        image.UriSource = new Uri(Edition.IconPath, UriKind.Absolute);
         image.EndInit();
         image.Freeze();
         return image;

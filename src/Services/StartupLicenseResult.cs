@@ -1,5 +1,3 @@
-using DaltaRen.Desktop.Models;
-
 namespace DaltaRen.Desktop.Services
 {
     /// <summary>

@@ -27,6 +27,7 @@ public partial class CostAnalysisWindow : global::DaltaRen.Desktop.Views.DaltaRe
     {
         InitializeComponent();
         SetupLanguageSelector(LanguageBox);
+        HeaderLogo.Source = EditionAssets.LogoForUi();
         // Adding custom sizes is offered only in editions with custom components. Restore and
         // remove stay available in every edition.
         AddPanelButton.Visibility = AddBatteryButton.Visibility = Edition.HasCustomComponents ? Visibility.Visible : Visibility.Collapsed;
@@ -510,7 +511,7 @@ public partial class CostAnalysisWindow : global::DaltaRen.Desktop.Views.DaltaRe
                 LoadEnergyCoverageControl = LoadCoverageRange.IsChecked == true ? LoadEnergyCoverageControl.Range : LoadEnergyCoverageControl.AtLeastOne,
                 MinimumLoadEnergyCoverage = DecimalText.Parse(MinimumLoadCoverageField.Value),
                 MaximumLoadEnergyCoverage = DecimalText.Parse(MaximumLoadCoverageField.Value),
-                ChargingCoverageControl = ChargingCustom.IsChecked == true ? ChargingCoverageControl.Custom : ChargingCoverageControl.AtLeastOne,
+                ChargingCoverageControl = ChargingCustom.IsChecked == true ? ChargingCoverageControl.CustomMinimum : ChargingCoverageControl.AtLeastOne,
                 CustomMinimumChargingCoverage = DecimalText.Parse(MinimumChargingCoverageField.Value),
                 AreaControl = AreaLimited.IsChecked == true ? AreaControl.Limited : AreaControl.Unlimited,
                 AvailableArea = DecimalText.Parse(AvailableAreaField.Value),
