@@ -46,6 +46,12 @@ public static class LicenseClient
     public const int ProtocolVersion = 1;
 
     /// <summary>
+    /// The address requests go to: the environment variable DALTAREN_LICENSE_URL when it is set,
+    /// otherwise BaseUrl.
+    /// </summary>
+    private static string Url => Environment.GetEnvironmentVariable("DALTAREN_LICENSE_URL") is { Length: > 0 } url ? url : BaseUrl;
+
+    /// <summary>
     /// One client shared by all requests. A request exceeding 15 seconds throws and is reported as
     /// offline.
     /// </summary>
@@ -76,7 +82,7 @@ public static class LicenseClient
         try
         {
             using var content = new StringContent(JsonSerializer.Serialize(payload), Encoding.UTF8, "application/json");
-            using var response = await Http.PostAsync(BaseUrl, content).ConfigureAwait(false);
+            using var response = await Http.PostAsync(Url, content).ConfigureAwait(false);
             string body = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
             // The HTTP status is not checked, so any non-blank body is parsed as JSON. A blank
             // body counts as offline.
