@@ -116,7 +116,7 @@ public sealed class PdfCanvas
         foreach (var (bytes, pixelWidth, pixelHeight) in _images)
             Object($"<< /Type /XObject /Subtype /Image /Width {pixelWidth} /Height {pixelHeight} /ColorSpace /DeviceRGB " +
                    $"/BitsPerComponent 8 /Filter /DCTDecode /Length {bytes.Length} >>", bytes);
-        Object($"<< /Title ({Encode(title)}) /Creator ({Encode(creator)}) /Producer ({Encode(creator)}) >>");
+        Object($"<< /Title ({Encode(title)}) /Creator ({Encode(creator)}) >>");
 
         var xref = output.Position;
         var table = new StringBuilder($"xref\n0 {offsets.Count + 1}\n0000000000 65535 f \n");
