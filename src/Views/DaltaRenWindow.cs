@@ -28,6 +28,9 @@ public abstract class DaltaRenWindow : Window
 
     protected string T(string key) => L10n.T(key, UiLanguage);
 
+    /// <summary>The current language's place in the language box.</summary>
+    private int LanguageIndex => AppLanguageInfo.All.ToList().IndexOf(UiLanguage);
+
     /// <summary>
     /// Sets every text of the window; runs once the XAML is loaded and after each language change.
     /// </summary>
@@ -47,7 +50,7 @@ public abstract class DaltaRenWindow : Window
     {
         _languageBox = box;
         box.ItemsSource = AppLanguageInfo.All.Select(language => language.NativeName()).ToList();
-        box.SelectedIndex = AppLanguageInfo.All.ToList().IndexOf(UiLanguage);
+        box.SelectedIndex = LanguageIndex;
         box.SelectionChanged += (_, _) =>
         {
             if (box.SelectedIndex >= 0) State.Language = AppLanguageInfo.All[box.SelectedIndex];
@@ -67,7 +70,7 @@ public abstract class DaltaRenWindow : Window
     private void OnLanguageChanged(object? sender, EventArgs e)
     {
         // Boxes in other open windows follow the pick made in one of them.
-        if (_languageBox is not null) _languageBox.SelectedIndex = AppLanguageInfo.All.ToList().IndexOf(UiLanguage);
+        if (_languageBox is not null) _languageBox.SelectedIndex = LanguageIndex;
         RefreshLanguage();
         InputLanguageSync.Apply(this, UiLanguage);
     }
