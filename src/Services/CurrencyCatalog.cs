@@ -8,8 +8,8 @@ using DaltaRen.Desktop.Core;
 namespace DaltaRen.Desktop.Services;
 
 /// <summary>
-/// Builds the country and currency list for the picker in the app language, picks the starting
-/// entry, and searches the list.
+/// Builds the country and currency list for the picker, with English country and currency names,
+/// picks the starting entry, and searches the list.
 /// </summary>
 public static class CurrencyCatalog
 {
@@ -64,8 +64,8 @@ public static class CurrencyCatalog
     public static IReadOnlyList<CurrencyOption> Options(AppLanguage language)
     {
         if (Cache.TryGetValue(language, out var cached)) return cached;
-        // RegionInfo display names follow the thread UI culture, so the culture is switched only
-        // for the build and restored in finally, even if building throws.
+        // The thread UI culture is switched only for the build and restored in finally, even if
+        // building throws. The names below are English, which do not follow it.
         var previousCulture = Thread.CurrentThread.CurrentUICulture;
         var options = new List<CurrencyOption>();
         try
@@ -84,8 +84,8 @@ public static class CurrencyCatalog
                 }
                 catch (ArgumentException) { }
             }
-            // Essentials go through RegionInfo first, so they get localized names wherever the OS
-            // knows the region.
+            // Essentials go through RegionInfo first, so they get the OS's names wherever it knows
+            // the region.
             foreach (var essential in Essentials) regionCodes.Add(essential.CountryCode);
 
             foreach (var code in regionCodes)
@@ -104,7 +104,7 @@ public static class CurrencyCatalog
                 options.Add(new CurrencyOption
                 {
                     CountryCode = region.TwoLetterISORegionName,
-                    CountryName = SafeName(region.DisplayName, region.EnglishName, region.TwoLetterISORegionName),
+                    CountryName = SafeName(region.EnglishName, region.NativeName, region.TwoLetterISORegionName),
                     CurrencyName = SafeName(region.CurrencyEnglishName, region.CurrencyNativeName, region.ISOCurrencySymbol),
                     CurrencyCode = region.ISOCurrencySymbol,
                     Symbol = symbol,
@@ -116,7 +116,7 @@ public static class CurrencyCatalog
             Thread.CurrentThread.CurrentUICulture = previousCulture;
         }
 
-        // Essentials only fill gaps. A country already built from RegionInfo keeps that localized
+        // Essentials only fill gaps. A country already built from RegionInfo keeps that
         // entry, and the hand-written one is added only when the country is absent.
         var present = options.Select(option => option.CountryCode).ToHashSet(StringComparer.OrdinalIgnoreCase);
         foreach (var essential in Essentials)
@@ -200,8 +200,8 @@ public static class CurrencyCatalog
     }
 
     /// <summary>
-    /// Returns the first non-blank of primary and fallback, otherwise last. Currency names pass
-    /// CurrencyEnglishName first, so they stay English whatever the UI culture.
+    /// Returns the first non-blank of primary and fallback, otherwise last. Country and currency
+    /// names pass the English name first, so they stay English whatever the UI culture.
     /// </summary>
     private static string SafeName(string primary, string fallback, string last)
     {

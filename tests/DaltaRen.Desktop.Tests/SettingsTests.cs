@@ -38,6 +38,8 @@ public sealed class SettingsTests : IDisposable
         Assert.Contains(dinars, option => option.CurrencyCode == "KWD");
         Assert.All(dinars, option => Assert.Contains("dinar", option.CurrencyName, StringComparison.OrdinalIgnoreCase));
         Assert.Contains(CurrencyCatalog.Filter(options, "€"), option => option.CountryCode == "DE");
+        Assert.Contains(CurrencyCatalog.Filter(options, "Germany"), option => option.Id == "DE_EUR");
+        Assert.Equal("Iraq", options.Single(option => option.Id == "IQ_IQD").CountryName);
         Assert.Empty(CurrencyCatalog.Filter(options, "no such currency"));
     }
 
