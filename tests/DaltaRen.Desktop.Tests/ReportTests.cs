@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using System.Text;
 using System.Text.RegularExpressions;
 using DaltaRen.Desktop.Core;
@@ -13,7 +14,7 @@ public sealed class ReportTests : IDisposable
 
     /// <summary>
     /// Reads the file as a PDF reader starts: the cross-reference table must point at each object,
-    /// and the document info must carry the title.
+    /// and the document info must carry the title. Returns the page's text as pdftotext reads it.
     /// </summary>
     private static string ReadPdf(string path, string title)
     {
@@ -28,7 +29,11 @@ public sealed class ReportTests : IDisposable
         Assert.Contains($"/Title ({title})", text);
         Assert.Contains("/Subtype /Image /Width 512 /Height 512", text);
         Assert.Contains("/Filter /DCTDecode", text);
-        return text;
+        using var pdftotext = Process.Start(new ProcessStartInfo("pdftotext", ["-layout", path, "-"]) { RedirectStandardOutput = true })!;
+        var page = pdftotext.StandardOutput.ReadToEnd();
+        pdftotext.WaitForExit();
+        Assert.Equal(0, pdftotext.ExitCode);
+        return page;
     }
 
     [Fact]
@@ -40,9 +45,9 @@ public sealed class ReportTests : IDisposable
 
         Assert.Equal(_folder, Path.GetDirectoryName(path));
         var text = ReadPdf(path, "DaltaRen Solar System Analysis Report");
-        Assert.Contains("(Load Power: 500 W) Tj", text);
-        Assert.Contains("(Total Batteries: 4) Tj", text);
-        Assert.Contains("(Total Batteries: 8) Tj", text);
+        Assert.Matches(@"Load Power: 500 W +Usage: 6 Hours", text);
+        Assert.Matches(@"MINIMUM REQUIREMENTS +MAXIMUM REQUIREMENTS", text);
+        Assert.Matches(@"Total Batteries: 4 +Total Batteries: 8", text);
     }
 
     [Fact]
@@ -65,14 +70,16 @@ public sealed class ReportTests : IDisposable
             LoadCoverageDescription = "≥ 1",
             ChargingCoverageDescription = "≥ 1",
             AreaDescription = "10 m²",
+            Currency = CurrencyCatalog.Options(AppLanguage.English).Single(option => option.Id == "IQ_IQD"),
         }, _folder);
 
         var text = ReadPdf(path, "DaltaRen Lowest-Cost System Report");
-        // WinAnsi: the em dash and ² have codes, ≥ has none; the brackets are escaped.
-        Assert.Contains(@"(Currency: United States \227 USD \($\)) Tj", text);
-        Assert.Contains("(Minimum Total Cost: $ 1680) Tj", text);
-        Assert.Contains("(Load Coverage: ? 1) Tj", text);
-        Assert.Contains(@"(Area Limit: 10 m\262) Tj", text);
-        Assert.Contains("(Used Area: 8 m2) Tj", text);
+        Assert.DoesNotContain("?", text);
+        Assert.Matches("Load Coverage: ≥ 1 +Charging Coverage: ≥ 1", text);
+        Assert.Contains("Area Limit: 10 m²", text);
+        // The dinar symbol's letters, right to left: ع is drawn on the left of د.
+        var currency = text.Split('\n').Single(line => line.StartsWith("Currency: Iraq — IQD ("));
+        Assert.InRange(currency.IndexOf('ع'), 0, currency.IndexOf('د'));
+        Assert.Matches(@"^Minimum Total Cost: \S*ع\S*د\S* 1680$", text.Split('\n').Single(line => line.StartsWith("Minimum Total Cost:")));
     }
 }
