@@ -77,7 +77,7 @@ public sealed class PdfCanvas
     /// Centres a regular-weight line on the page, measured with the font's advance widths.
     /// </summary>
     public void TextCentered(string text, double y, double size, PdfColor color) =>
-        Text(text, (_width - VisualOrder(text).Sum(c => Regular.Value.Advance(Regular.Value.Glyph(c))) * size) / 2, y, size, false, color);
+        Text(text, (_width - text.Sum(c => Regular.Value.Advance(Regular.Value.Glyph(c))) * size) / 2, y, size, false, color);
 
     /// <summary>
     /// Embeds the JPEG as it is (DCTDecode) and scales it into the given box.
