@@ -38,8 +38,10 @@ public partial class CostAnalysisWindow : global::DaltaRen.Desktop.Views.DaltaRe
         // The constructor only fills the option lists.
         Loaded += (_, _) => { RebuildCurrencies(); RenderPanels(); RenderBatteries(); UpdateCalculateState(); };
         // A language switch rebuilds the currency list, whose names are localized, and re-renders
-        // the rows so their field labels pick up the new texts.
-        State.LanguageChanged += (_, _) => { RebuildCurrencies(); RenderPanels(); RenderBatteries(); UpdateCalculateState(); };
+        // the rows so their field labels pick up the new texts, until the window is closed.
+        EventHandler onLanguageChanged = (_, _) => { RebuildCurrencies(); RenderPanels(); RenderBatteries(); UpdateCalculateState(); };
+        State.LanguageChanged += onLanguageChanged;
+        Closed += (_, _) => State.LanguageChanged -= onLanguageChanged;
     }
 
     private void BuildDefaults(SystemConstants? prefill)
