@@ -44,10 +44,8 @@ public static class CalculationEngine
         };
         var fractions = new HashSet<string> { "inverterEfficiency", "batteryEfficiency", "batteryDOD", "panelEnvironmentFactor", "electricalEfficiency" };
         var errors = new Dictionary<string, string>();
-        foreach (var pair in values)
+        foreach (var (key, raw) in values)
         {
-            var key = pair.Key;
-            var raw = pair.Value;
             // Blank text is reported as required, not as invalid, and skips the numeric checks.
             if (string.IsNullOrEmpty(raw)) { errors[key] = L10n.T("required", language); continue; }
             var value = DecimalText.Parse(raw);
@@ -195,7 +193,7 @@ public static class CalculationEngine
         // count alone reaches the target. The outer loop therefore stops at the fewest parallel
         // strings, and within it the fewest panels in series.
         var endLine = Math.Max(1, (int)Math.Ceiling((double)minLines / minPanels) + 1);
-        var chosenPanels = 0; var chosenLines = 0; double harvested = 0; double coverage2 = 0;
+        var chosenPanels = 0; var chosenLines = 0; double harvested = 0; double chargingCoverage = 0;
         // The outer loop's chosenPanels == 0 check ends the search once the inner break has
         // recorded a fit.
         for (var line = 1; line <= endLine && chosenPanels == 0; line++)
@@ -208,7 +206,7 @@ public static class CalculationEngine
                 var candidateCoverage = harvestedCandidate * electricalEfficiency.Value / drawn;
                 if (candidateCoverage >= target.Value)
                 {
-                    chosenPanels = n; chosenLines = line; harvested = harvestedCandidate; coverage2 = candidateCoverage;
+                    chosenPanels = n; chosenLines = line; harvested = harvestedCandidate; chargingCoverage = candidateCoverage;
                     break;
                 }
             }
@@ -219,7 +217,7 @@ public static class CalculationEngine
             BatteriesInSeries = batteriesInSeries, BatteryLinesParallel = batteryLines, TotalBatteries = totalBatteries,
             EnergyDrawnFromBatteries = drawn, EnergyDeliveredToLoad = delivered, LoadEnergyCoverageFactor = coverage,
             PanelsInSeries = chosenPanels, PanelLinesParallel = chosenLines, TotalPanels = chosenPanels * chosenLines,
-            HarvestedSolarEnergy = harvested, ChargingCoverageFactor = coverage2
+            HarvestedSolarEnergy = harvested, ChargingCoverageFactor = chargingCoverage
         };
     }
 
