@@ -73,7 +73,7 @@ public static class PdfReportService
         DrawFooter(canvas);
         // Returns the written file path so the caller can open or move it.
         var path = BuildPath("DaltaRen_System_Report", folder);
-        canvas.Save(path, "DaltaRen Solar System Analysis Report", "DaltaRen Solar Calculator");
+        canvas.Save(path, "DaltaRen Solar System Analysis Report", DaltaRenBrand.ProgramName);
         return path;
     }
 
@@ -134,7 +134,7 @@ public static class PdfReportService
 
         DrawFooter(canvas);
         var path = BuildPath("Optimal_Cost_Report", folder);
-        canvas.Save(path, "DaltaRen Lowest-Cost System Report", "DaltaRen Solar Calculator");
+        canvas.Save(path, "DaltaRen Lowest-Cost System Report", DaltaRenBrand.ProgramName);
         return path;
     }
 
@@ -163,9 +163,9 @@ public static class PdfReportService
             // without a logo it starts at 60.
             textLeft = 142;
         }
-        canvas.Text("DaltaRen Solar Calculator", textLeft, 42, 20, true, PdfColor.White);
+        canvas.Text(DaltaRenBrand.ProgramName, textLeft, 42, 20, true, PdfColor.White);
         canvas.Text(title, textLeft, 69, 14, true, PdfColor.Lime);
-        canvas.Text("www.solarcalc.example", textLeft, 96, 10.5, false, PdfColor.White);
+        canvas.Text(DaltaRenBrand.Website, textLeft, 96, 10.5, false, PdfColor.White);
         canvas.Text("Email: contact@solarcalc.example", 340, 96, 10.5, false, PdfColor.White);
         canvas.Text("Generated: " + GeneratedAt(), textLeft, 114, 9.5, false, PdfColor.FromBytes(203, 213, 225));
         // Fixed start for the first section, independent of whether the logo was drawn.
@@ -199,9 +199,9 @@ public static class PdfReportService
         // Footer positions are absolute, near the bottom of the 842-point page, and do not depend
         // on where the body ended.
         canvas.Line(42, 770, 553, 770, PdfColor.FooterLine);
-        canvas.TextCentered("Indicative results based on user inputs and DaltaRen methodology.", 782, 8.2, PdfColor.FooterText);
-        canvas.TextCentered("Verify site and implementation requirements before final adoption.", 793, 8.2, PdfColor.FooterText);
-        canvas.TextCentered("DaltaRen Solar Calculator  -  www.solarcalc.example  -  Email: contact@solarcalc.example", 811, 9, PdfColor.FooterText);
+        canvas.TextCentered(DaltaRenBrand.PdfGuidanceLine1, 782, 8.2, PdfColor.FooterText);
+        canvas.TextCentered(DaltaRenBrand.PdfGuidanceLine2, 793, 8.2, PdfColor.FooterText);
+        canvas.TextCentered(DaltaRenBrand.ProgramName + "  -  " + DaltaRenBrand.Website + "  -  Email: contact@solarcalc.example", 811, 9, PdfColor.FooterText);
         canvas.TextCentered("Generated: " + GeneratedAt(), 825, 8.5, PdfColor.FooterMuted);
     }
 

@@ -109,7 +109,7 @@ public partial class AllResultsWindow : DaltaRenWindow
     internal void OfferToOpen(string path)
     {
         // The file is opened only if the user confirms with OK.
-        if (MessageBox.Show(this, T("exportPDF") + "\n\n" + path, "DaltaRen Solar Calculator",
+        if (MessageBox.Show(this, T("exportPDF") + "\n\n" + path, DaltaRenBrand.ProgramName,
             MessageBoxButton.OKCancel, MessageBoxImage.Information) != MessageBoxResult.OK)
         {
             return;

@@ -122,7 +122,7 @@ namespace DaltaRen.Desktop.Views
                 // After the await, execution is back on the UI thread, so the message box and
                 // controls can be used.
                 MessageBoxResult answer = MessageBox.Show(this, T("exportPDF") + "\n\n" + target,
-                    "DaltaRen Solar Calculator", MessageBoxButton.OKCancel, MessageBoxImage.Information);
+                    DaltaRenBrand.ProgramName, MessageBoxButton.OKCancel, MessageBoxImage.Information);
                 if (answer == MessageBoxResult.OK)
                 {
                     // Opens the PDF with the shell's default viewer.
