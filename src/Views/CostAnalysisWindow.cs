@@ -9,7 +9,7 @@ using DaltaRen.Desktop.Services;
 
 namespace DaltaRen.Desktop.Views;
 
-public partial class CostAnalysisWindow : global::DaltaRen.Desktop.Views.DaltaRenWindow
+public partial class CostAnalysisWindow : DaltaRenWindow
 {
     /// <summary>
     /// Default sizes in ascending order. Rows keep this order because every insertion re-sorts.
@@ -189,7 +189,6 @@ public partial class CostAnalysisWindow : global::DaltaRen.Desktop.Views.DaltaRe
         PanelsList.Children.Clear();
         foreach (var panel in _panels)
         {
-            var captured = panel;
             var row = new Grid { Margin = new Thickness(0, 0, 0, 5) };
             row.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(78) });
             row.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
@@ -200,28 +199,28 @@ public partial class CostAnalysisWindow : global::DaltaRen.Desktop.Views.DaltaRe
             var check = new CheckBox { Content = $"{panel.CapacityWatts} W", IsChecked = panel.IsSelected, VerticalAlignment = VerticalAlignment.Center, Style = (Style)Application.Current.Resources["ThemedCheckBox"] };
             // IsEnabled of the voltage and price fields is set only when a row is built, so
             // ticking a box re-renders the whole list to enable or disable them.
-            check.Checked += (_, _) => { captured.IsSelected = true; RenderPanels(); };
-            check.Unchecked += (_, _) => { captured.IsSelected = false; RenderPanels(); };
+            check.Checked += (_, _) => { panel.IsSelected = true; RenderPanels(); };
+            check.Unchecked += (_, _) => { panel.IsSelected = false; RenderPanels(); };
             row.Children.Add(check);
 
             var voltage = new NumericField { Label = T("panelVmp"), ShowLabel = false, Value = panel.Voltage, IsEnabled = panel.IsSelected };
             // An edit updates the model and the validation hint without re-rendering, so the field
             // being typed in is not replaced mid-edit.
-            voltage.ValueEdited += (_, _) => { captured.Voltage = voltage.Value; UpdateCalculateState(); };
+            voltage.ValueEdited += (_, _) => { panel.Voltage = voltage.Value; UpdateCalculateState(); };
             Grid.SetColumn(voltage, 1);
             row.Children.Add(voltage);
 
             // The row label carries the currency symbol, which is why a currency change re-renders
             // all rows.
             var price = new NumericField { Label = T("unitPrice") + " (" + _selectedCurrency.Symbol + ")", ShowLabel = false, Value = panel.Price, IsEnabled = panel.IsSelected };
-            price.ValueEdited += (_, _) => { captured.Price = price.Value; UpdateCalculateState(); };
+            price.ValueEdited += (_, _) => { panel.Price = price.Value; UpdateCalculateState(); };
             Grid.SetColumn(price, 3);
             row.Children.Add(price);
 
             var remove = new Button { Style = (Style)Application.Current.Resources["RemoveButton"], VerticalAlignment = VerticalAlignment.Center };
             // Default sizes can be removed as well. Restore defaults brings back any that are
             // missing.
-            remove.Click += (_, _) => { _panels.Remove(captured); RenderPanels(); };
+            remove.Click += (_, _) => { _panels.Remove(panel); RenderPanels(); };
             Grid.SetColumn(remove, 4);
             row.Children.Add(remove);
             PanelsList.Children.Add(row);
@@ -234,7 +233,6 @@ public partial class CostAnalysisWindow : global::DaltaRen.Desktop.Views.DaltaRe
         BatteriesList.Children.Clear();
         foreach (var battery in _batteries)
         {
-            var captured = battery;
             var row = new Grid { Margin = new Thickness(0, 0, 0, 5) };
             row.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(82) });
             row.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
@@ -247,23 +245,23 @@ public partial class CostAnalysisWindow : global::DaltaRen.Desktop.Views.DaltaRe
             var check = new CheckBox { Content = $"{battery.CapacityAh} Ah", IsChecked = battery.IsSelected, VerticalAlignment = VerticalAlignment.Center, Style = (Style)Application.Current.Resources["ThemedCheckBox"] };
             // Re-render for the same reason as panels, because DOD, voltage and price fields take
             // IsEnabled only when they are created.
-            check.Checked += (_, _) => { captured.IsSelected = true; RenderBatteries(); };
-            check.Unchecked += (_, _) => { captured.IsSelected = false; RenderBatteries(); };
+            check.Checked += (_, _) => { battery.IsSelected = true; RenderBatteries(); };
+            check.Unchecked += (_, _) => { battery.IsSelected = false; RenderBatteries(); };
             row.Children.Add(check);
             var voltage = new NumericField { Label = T("voltageV"), ShowLabel = false, Value = battery.Voltage, IsEnabled = battery.IsSelected };
-            voltage.ValueEdited += (_, _) => { captured.Voltage = voltage.Value; UpdateCalculateState(); };
+            voltage.ValueEdited += (_, _) => { battery.Voltage = voltage.Value; UpdateCalculateState(); };
             Grid.SetColumn(voltage, 1);
             row.Children.Add(voltage);
             var dod = new NumericField { Label = T("dodAvailable"), ShowLabel = false, Value = battery.DOD, IsEnabled = battery.IsSelected };
-            dod.ValueEdited += (_, _) => { captured.DOD = dod.Value; UpdateCalculateState(); };
+            dod.ValueEdited += (_, _) => { battery.DOD = dod.Value; UpdateCalculateState(); };
             Grid.SetColumn(dod, 3);
             row.Children.Add(dod);
             var price = new NumericField { Label = T("unitPrice") + " (" + _selectedCurrency.Symbol + ")", ShowLabel = false, Value = battery.Price, IsEnabled = battery.IsSelected };
-            price.ValueEdited += (_, _) => { captured.Price = price.Value; UpdateCalculateState(); };
+            price.ValueEdited += (_, _) => { battery.Price = price.Value; UpdateCalculateState(); };
             Grid.SetColumn(price, 5);
             row.Children.Add(price);
             var remove = new Button { Style = (Style)Application.Current.Resources["RemoveButton"], VerticalAlignment = VerticalAlignment.Center };
-            remove.Click += (_, _) => { _batteries.Remove(captured); RenderBatteries(); };
+            remove.Click += (_, _) => { _batteries.Remove(battery); RenderBatteries(); };
             Grid.SetColumn(remove, 6);
             row.Children.Add(remove);
             BatteriesList.Children.Add(row);

@@ -25,7 +25,7 @@ public partial class WarningWindow : DaltaRenWindow
 
     private void Ok_Click(object sender, RoutedEventArgs e) => Close();
 
-    public static void Show(System.Windows.Window? owner, string message)
+    public static void Show(Window? owner, string message)
     {
         var window = new WarningWindow(message);
         // Owner is set only if the owner is loaded and is not this window, because WPF rejects an
