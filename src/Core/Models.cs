@@ -2,8 +2,7 @@ namespace DaltaRen.Desktop.Core;
 
 // ----- Raw inputs (text as typed by the user) -------------------------------
 
-/// <summary>Raw.
-/// design inputs exactly as typed.</summary>
+/// <summary>Raw design inputs exactly as typed.</summary>
 public sealed class DesignInputs
 {
     public string LoadPower { get; set; } = "";

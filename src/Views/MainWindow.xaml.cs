@@ -52,8 +52,8 @@ public partial class MainWindow : DaltaRenWindow
         _fields["peakSunHours"] = PeakSunHoursField;
         _fields["electricalEfficiency"] = ElectricalEfficiencyField;
         _fields["chargingCoverageTarget"] = ChargingCoverageField;
-        // Clears any error shown under the minimum whenever the maximum is edited, presumably
-        // because that error depends on the two values together.
+        // Clears any error shown under the minimum whenever the maximum is edited, because the
+        // PVDC order error shown there depends on the two values together.
         PvdcMaximumField.ValueEdited += (_, _) => PvdcMinimumField.Error = "";
     }
 

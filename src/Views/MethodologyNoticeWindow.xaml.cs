@@ -54,7 +54,7 @@ public partial class MethodologyNoticeWindow : DaltaRenWindow
 
         void Measure(double width)
         {
-            // Leaves 26 px beside the checkbox text, presumably for the box itself.
+            // Leaves 26 px beside the checkbox text for the box itself.
             DoNotShowAgainText.MaxWidth = Math.Max(1, width - 26);
             NoticeContent.Measure(new Size(width, double.PositiveInfinity));
         }
